@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
 using ra.ce.common;
 using ra.ce.fin.finLib;
-using ra.ce.fin.code;
-using ra.ce.fin.dataAccess;
 
 namespace ra.ce.fin.finLib
 {
@@ -120,7 +118,7 @@ namespace ra.ce.fin.finLib
                                     else
                                         sEng = sEng == "" ? ten[Int32.Parse(sTmp.Substring(0, 1)) - 1] : sEng + " and " + ten[Int32.Parse(sTmp.Substring(0, 1)) - 1];
                                 }
-                                if (sEng != "") sEng += nTh;
+                                if (sEng != "" && nLenARR > 0) sEng += nTh;
 
                                 break;
                             case 3://3 keyed in
@@ -145,7 +143,7 @@ namespace ra.ce.fin.finLib
                                         sEng = sEng == "" ? ten[Int32.Parse(sTmp.Substring(1, 1)) - 1] : sEng + " and " + ten[Int32.Parse(sTmp.Substring(1, 1)) - 1];
                                 }
 
-                                if (sEng != "") sEng += nTh;
+                                if (sEng != "" && nLenARR > 0) sEng += nTh;
 
                                 break;
                         }
@@ -300,7 +298,7 @@ namespace ra.ce.fin.finLib
                                     else
                                         sEng = sEng == "" ? ten[Int32.Parse(sTmp.Substring(0, 1)) - 1] : sEng + " and " + ten[Int32.Parse(sTmp.Substring(0, 1)) - 1];
                                 }
-                                if (sEng != "") sEng += nTh;
+                                if (sEng != "" && nLenARR > 0) sEng += nTh;
 
                                 break;
                             case 3://3 keyed in
@@ -325,7 +323,7 @@ namespace ra.ce.fin.finLib
                                         sEng = sEng == "" ? ten[Int32.Parse(sTmp.Substring(1, 1)) - 1] : sEng + " and " + ten[Int32.Parse(sTmp.Substring(1, 1)) - 1];
                                 }
 
-                                if (sEng != "") sEng += nTh;
+                                if (sEng != "" && nLenARR > 0) sEng += nTh;
 
                                 break;
                         }

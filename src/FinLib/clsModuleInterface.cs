@@ -1,11 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using ra.ce.common;
-using ra.ce.rams.dataAccess;
-using ra.ce.fin.dataAccess;
-using ra.ce.fin.code;
 using ra.ce.fin.finLib;
-using ra.ce.fin.valueObj;
 using ra.ce.fin.blLib;
 
 namespace ra.ce.fin.finLib

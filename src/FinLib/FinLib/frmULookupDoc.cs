@@ -346,7 +346,7 @@ namespace ra.ce.fin.finLib
                     break;
                 case "CBPV":
                     strSql = "SELECT     CBBoth.branch, CBBoth.source, CBBoth.doc_no, " +
-                             "name= case WHEN Vendor.name is null THEN CBBoth.vend_name ELSE Vendor.name END, CBBoth.bank_code, " +
+                             "case WHEN Vendor.name is null THEN CBBoth.vend_name ELSE Vendor.name END AS name, CBBoth.bank_code, " +
                              "CBBoth.doc_date, CBBoth.trx_type, CBBoth.amount, CBBoth.posted " +
                              "FROM         CBBoth LEFT OUTER JOIN Vendor ON " +
                              "CBBoth.cust_code = Vendor.code AND CBBoth.branch = Vendor.branch " + WhereCBSql(false);
@@ -370,7 +370,7 @@ namespace ra.ce.fin.finLib
                             break;
                         case "C":
                             strSql = "SELECT    InvArBoth.branch, InvArBoth.source, InvArBoth.doc_no, InvArBoth.cust_code,InvArBoth.doc_date, " +
-                                            "       InvArBoth.curr, InvArBoth.rate, InvArBoth.amount, isnull(InvArBoth.amount,0) - isnull(InvArBoth.paid_amt,0) + isnull(InvArBoth.note_amt,0) AS balance, " +
+                                            "       InvArBoth.curr, InvArBoth.rate, InvArBoth.amount, coalesce(InvArBoth.amount,0) - coalesce(InvArBoth.paid_amt,0) + coalesce(InvArBoth.note_amt,0) AS balance, " +
                                             "InvArBoth.o_doc_no " +
                                             "FROM         InvArBoth " +
                                             "WHERE   branch = '" + Profile.pBranch + "' AND (InvArBoth.doc_type = 'I' or InvArBoth.doc_type = 'D') AND (InvArBoth.cust_code = '" + EscapeSql(custCode) + "')  " +
@@ -379,7 +379,7 @@ namespace ra.ce.fin.finLib
                             break;
                         case "D":
                             strSql = "SELECT    InvArBoth.branch, InvArBoth.source, InvArBoth.doc_no, InvArBoth.cust_code,InvArBoth.doc_date, " +
-                                            "       InvArBoth.curr, InvArBoth.rate, InvArBoth.amount, isnull(InvArBoth.amount,0) - isnull(InvArBoth.paid_amt,0) + isnull(InvArBoth.note_amt,0) AS balance, " +
+                                            "       InvArBoth.curr, InvArBoth.rate, InvArBoth.amount, coalesce(InvArBoth.amount,0) - coalesce(InvArBoth.paid_amt,0) + coalesce(InvArBoth.note_amt,0) AS balance, " +
                                             "InvArBoth.o_doc_no " +
                                             "FROM         InvArBoth " +
                                             "WHERE   branch = '" + Profile.pBranch + "' AND (InvArBoth.doc_type = 'I' or InvArBoth.doc_type = 'C') AND (InvArBoth.cust_code = '" + EscapeSql(custCode) + "')  " +

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using ra.ce.fin.finMasterLib;
 using ra.ce.common;
 using ra.ce.common.ceSqlMethod;
-using ra.ce.fin.finBLLib;
 
 namespace ra.ce.fin.finLib
 {

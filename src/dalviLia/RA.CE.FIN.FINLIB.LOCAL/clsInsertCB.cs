@@ -32,7 +32,8 @@ namespace ra.ce.fin.finLib {
 				if(!OpenCBTb())														return blnProcessed;
 				if(!InsertCB())														return blnProcessed;
 						
-
+				docSource		= doc.document.source;
+				docNo			= doc.document.docNo;
 				blnProcessed	= true;	
 			}
 			catch(Exception err) {
@@ -300,38 +301,38 @@ namespace ra.ce.fin.finLib {
 			string	strSQLQuery			= "";
 		
 			try {	
-				strSQLQuery				= "Select top 0 branch, source, doc_no, cb_type, batch_no, trx_date, doc_date, " 	+
+				strSQLQuery				= "Select branch, source, doc_no, cb_type, batch_no, trx_date, doc_date, " 	+
 					"trx_type, pay_type, cust_code, bank_code, acct_no, cheque_no, cheque_date,  " 									+
 					"bank_slip, cust_bank, curr, rate, amount, bank_chgr, bank_chgr_code, remark, completed, created_by, "		+ 
-					"bank_recon, stmt_year, stmt_mth, posted,  fr_module, preprint_no, printed, status From CBBoth";
+					"bank_recon, stmt_year, stmt_mth, posted,  fr_module, preprint_no, printed, status From CBBoth where 1 = 0";
 				CBAdapter.SetCBBothAdapter();
 				if(!sqlFinance.OpenTable("CBBoth", strSQLQuery, ref ds, ref CBAdapter.adCBBoth)) {
 					errMsg				= sqlFinance.GetErrorMsg;
 					return blnProcessed;
 				} 
-				strSQLQuery				= "Select top 0 branch, source, doc_no, cb_type, batch_no, trx_date, doc_date, " 	+
+				strSQLQuery				= "Select branch, source, doc_no, cb_type, batch_no, trx_date, doc_date, " 	+
 					"trx_type, pay_type, cust_code, bank_code, acct_no, cheque_no, cheque_date,  " 									+
 					"bank_slip, cust_bank, curr, rate, amount, bank_chgr, bank_chgr_code, remark, completed, created_by, "		+ 
-					"fr_module From CBHdr";
+					"fr_module From CBHdr where 1 = 0";
 				CBAdapter.SetCBHdrAdapter();
 				if(!sqlFinance.OpenTable("CBHdr", strSQLQuery, ref ds, ref CBAdapter.adCBHdr)) {
 					errMsg				= sqlFinance.GetErrorMsg;
 					return blnProcessed;
 				} 
-				strSQLQuery				= "Select top 0 branch, source, doc_no, cb_type, batch_no, trx_type, " 				+
-					"inv_source, inv_doc, inv_curr, inv_rate, amount, gainloss From CBItm";
+				strSQLQuery				= "Select branch, source, doc_no, cb_type, batch_no, trx_type, " 				+
+					"inv_source, inv_doc, inv_curr, inv_rate, amount, gainloss From CBItm where 1 = 0";
 				CBAdapter.SetCBItmAdapter();
 				if(!sqlFinance.OpenTable("CBItm", strSQLQuery, ref ds, ref CBAdapter.adCBItm)) {
 					errMsg				= sqlFinance.GetErrorMsg;
 					return blnProcessed;
 				}
-				strSQLQuery				= "Select top 0 * From CBItmGL";
+				strSQLQuery				= "Select * From CBItmGL where 1 = 0";
 				CBAdapter.SetCBItmGLAdapter();
 				if(!sqlFinance.OpenTable("CBItmGL", strSQLQuery, ref ds, ref CBAdapter.adCBItmGL)) {
 					errMsg				= sqlFinance.GetErrorMsg;
 					return blnProcessed;
 				} 
-				strSQLQuery				= "Select top 0 * From CBJob";
+				strSQLQuery				= "Select * From CBJob where 1 = 0";
 				CBAdapter.SetCBJobAdapter();
 				if(!sqlFinance.OpenTable("CBJob", strSQLQuery, ref ds, ref CBAdapter.adCBJob)) {
 					errMsg				= sqlFinance.GetErrorMsg;

@@ -85,7 +85,7 @@ namespace ra.ce.fin.finLib
 			{
 				if (!sqlFinance.ExecuteNonQuery(sql))
 				{
-					StandardMsgBox.UpdateError(DBTableName, sqlFinance.GetErrorMsg);
+					StdMsgBox.UpdateError(DBTableName, sqlFinance.GetErrorMsg);
 					return ret;
 				}
 			}
@@ -199,7 +199,7 @@ namespace ra.ce.fin.finLib
 			{
 				if (!sqlFinance.ExecuteNonQuery(sql))
 				{
-					StandardMsgBox.UpdateError(DBTableName, sqlFinance.GetErrorMsg);
+					StdMsgBox.UpdateError(DBTableName, sqlFinance.GetErrorMsg);
 					return ret;
 				}
 			}

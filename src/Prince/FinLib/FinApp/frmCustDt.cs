@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data;
 using ra.ce.fin.finMasterLib;
-using ra.ce.fin.bll;
 using ra.ce.common;
 
 namespace ra.ce.fin.finLib
@@ -386,7 +385,7 @@ namespace ra.ce.fin.finLib
 				string sFilter;
 				sFilter = " branch='"+ sBranch + "' and source='" + sSource + "' and doc_no='" + sDoc +
 					"' and fr_module = '" + sModule + "'";
-				if(!DataUtil.FindRec(ref dr,MasterAdapter.ds,MasterTBName.CustomerCont,sFilter))
+				if(DataUtil.FindRec(ref dr,MasterAdapter.ds,MasterTBName.CustomerCont,sFilter) && dr == null)
 				{					
 					bAdd=true;
 					dr = MasterAdapter.ds.Tables[MasterTBName.CustomerCont].NewRow();

@@ -407,13 +407,13 @@ namespace ra.ce.fin.finLib
             #region try
             try
             {
-                sSql = "Select top 0 " +
+                sSql = "Select " +
                     " branch, doc_no, batch_no, trx_type, inv_type, doc_type, cust_code, trx_date," +
                     " doc_date, curr, rate, amount, note_amt, paid_amt, ref_no, approved, " +
                     " printed, full_paid_on, paid, statistic, is_draft, inv_is_draft, is_dispute," +
                     " fr_module, bil_posted, ar_posted, cancel, status, preprint_no, is_cms, " +
                     " source " +
-                    " from InvArBoth";
+                    " from InvArBoth where 1 = 0";
 
                 ARAdapter.SetInvArBothAdapter();
                 if (!sqlFinance.OpenTable("InvArBoth", sSql,
@@ -422,11 +422,11 @@ namespace ra.ce.fin.finLib
                     errMsg = sqlFinance.GetErrorMsg; return bRes;
                 }
 
-                sSql = "Select top 0 branch, source, doc_no, batch_no, inv_type, doc_type, bill_type," +
+                sSql = "Select branch, source, doc_no, batch_no, inv_type, doc_type, bill_type," +
                        " cust_code, salesman_code, trx_date, doc_date, term_code, job_related, multi_curr, " +
                        " curr, rate, amount, tax, ref_no, ref_date, remark, extra_descr, approved, " +
                        " approved_date, approved_by, cancel, created_by, completed" +
-                       " from InvHdr";
+                       " from InvHdr where 1 = 0";
 
                 BLAdapter.SetInvHdrAdapter();
                 if (!sqlFinance.OpenTable("InvHdr", sSql,
@@ -435,9 +435,9 @@ namespace ra.ce.fin.finLib
                     errMsg = sqlFinance.GetErrorMsg; return bRes;
                 }
 
-                sSql = "Select top 0 branch, source, doc_no, line_no, batch_no, inv_type, sales_code, sales_descr," +
+                sSql = "Select branch, source, doc_no, line_no, batch_no, inv_type, sales_code, sales_descr," +
                     " remark, curr, rate, tax_amt, amount, qty" +
-                    " from InvItm";
+                    " from InvItm where 1 = 0";
 
                 BLAdapter.SetInvItmAdapter();
                 if (!sqlFinance.OpenTable("InvItm", sSql,
@@ -446,8 +446,8 @@ namespace ra.ce.fin.finLib
                     errMsg = sqlFinance.GetErrorMsg; return bRes;
                 }
 
-                sSql = "Select top 0 branch, source, doc_no, job_no, sub_job" +
-                       " from InvJob";
+                sSql = "Select branch, source, doc_no, job_no, sub_job" +
+                       " from InvJob where 1 = 0";
 
                 BLAdapter.SetInvJobAdapter();
                 if (!sqlFinance.OpenTable("InvJob", sSql,
@@ -456,11 +456,11 @@ namespace ra.ce.fin.finLib
                     errMsg = sqlFinance.GetErrorMsg; return bRes;
                 }
 
-                sSql = "Select top 0 " +
+                sSql = "Select " +
                     " branch, source, doc_no, job_no, sub_job, line_no, sales_code, cont_no, descr," +
                     " cont_size, curr, rate, amount, in_mode, out_mode, date_in, date_out, " +
                     " free_days, in_date, in_from, out_to, port, out_date" +
-                    " from InvJobCont";
+                    " from InvJobCont where 1 = 0";
 
                 
                 BLAdapter.SetInvJobContAd();
@@ -562,6 +562,7 @@ namespace ra.ce.fin.finLib
                 foreach (ItmInfo itm in doc.items)
                 {
                     if (iMaxLn < itm.lineNo) iMaxLn = itm.lineNo;
+                    dTax = 0;
 
                     dr = ds.Tables["InvItm"].NewRow();
                     dr["branch"]     = doc.document.branch;

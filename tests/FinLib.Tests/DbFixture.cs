@@ -63,7 +63,7 @@ namespace FinLib.Tests
             return table.Rows.Count == 0 ? null : table.Rows[0][0];
         }
 
-        /// <summary>Runs the action, closing and returning the text of any message box it shows, so no test waits on one.</summary>
+        /// <summary>Runs the action, closing any message box it shows and returning their titles, so no test waits on one.</summary>
         public static List<string> MessagesOf(Action action)
         {
             List<string> messages = new List<string>();
@@ -74,7 +74,7 @@ namespace FinLib.Tests
                 foreach (Form form in Application.OpenForms.Cast<Form>().Except(before).ToArray())
                     if (form.GetType().Namespace == "System.Windows.Forms")
                     {
-                        messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)) + form.Text);
+                        messages.Add(form.Text);
                         form.Close();
                     }
             };

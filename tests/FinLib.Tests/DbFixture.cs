@@ -49,6 +49,8 @@ namespace FinLib.Tests
             }
         }
 
+        public static void Sql(string sql) => Execute(Databases[0], sql);
+
         /// <summary>The rows of a query on the finance database.</summary>
         public static DataTable Query(string sql)
         {

@@ -14,8 +14,6 @@ namespace FinLib.Tests
     [Collection("db")]
     public class FormTests
     {
-        static void Sql(string sql) => DbFixture.Execute(DbFixture.Databases[0], sql);
-
         static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
         static UltraGrid Grid(Form form) => form.Controls.OfType<UltraGrid>().Single();
@@ -28,13 +26,14 @@ namespace FinLib.Tests
         [Fact]
         public void LookupListsTheModuleDocumentsAndReturnsTheDoubleClickedRow()
         {
-            Sql("INSERT INTO CBBoth (branch, source, doc_no, cb_type, cust_code, bank_code, doc_date, trx_type, amount, posted, status) VALUES "
+            DbFixture.Sql("INSERT INTO CBBoth (branch, source, doc_no, cb_type, cust_code, bank_code, doc_date, trx_type, amount, posted, status) VALUES "
                 + "('HQ', 'RCI', 'LK1', 'R', 'C001', 'MBB', current_date, 'I', 10, 0, 'A'), ('HQ', 'RCI', 'LK2', 'R', 'C001', 'MBB', '2020-01-15', 'I', 20, 0, 'A'), "
-                + "('HQ', 'RCI', 'LK3', 'R', 'C001', 'MBB', current_date, 'I', 30, 0, 'C'), ('BR2', 'RCI', 'LK4', 'R', 'C001', 'MBB', current_date, 'I', 40, 0, 'A')");
+                + "('HQ', 'RCI', 'LK3', 'R', 'C001', 'MBB', current_date, 'I', 30, 0, 'C'), ('BR2', 'RCI', 'LK4', 'R', 'C001', 'MBB', current_date, 'I', 40, 0, 'A'), "
+                + "('HQ', 'RCI', 'ZZ1', 'R', 'C001', 'MBB', '2020-01-15', 'I', 50, 0, 'A')");
             frmULookupDoc lookup = new frmULookupDoc("CBRC");
             Show(lookup);
             UltraGrid grid = Grid(lookup);
-            Assert.Equal(new[] { "LK1" }, grid.Rows.Select(r => r.Cells["doc_no"].Text).Where(d => d.StartsWith("LK")));
+            Assert.Equal(new[] { "LK1" }, grid.Rows.Select(r => r.Cells["doc_no"].Text));
 
             lookup.txtCriteria.Text = "LK";
             Find<CheckBox>(lookup, "chkByDate").Checked = false;
@@ -56,8 +55,8 @@ namespace FinLib.Tests
         [Fact]
         public void GLLookupListsPostedAndUnpostedDocuments()
         {
-            Sql("INSERT INTO HGLHdr VALUES ('HQ', 'GJ', 'GL-P1', current_date, 'MYR', 1, 100, 'GL')");
-            Sql("INSERT INTO GLHdr VALUES ('HQ', 'GJ', 'GL-U1', current_date, 'MYR', 1, 200, 'GL')");
+            DbFixture.Sql("INSERT INTO HGLHdr VALUES ('HQ', 'GJ', 'GL-P1', current_date, 'MYR', 1, 100, 'GL')");
+            DbFixture.Sql("INSERT INTO GLHdr VALUES ('HQ', 'GJ', 'GL-U1', current_date, 'MYR', 1, 200, 'GL')");
             frmULookupDoc lookup = new frmULookupDoc("GL");
             Show(lookup);
             Assert.Equal(new[] { "GL-P1 True", "GL-U1 False" },
@@ -84,7 +83,7 @@ namespace FinLib.Tests
         [Fact]
         public void CustomerDetailShowsAndSavesTheDocumentContact()
         {
-            Sql("INSERT INTO CustCont (branch, source, doc_no, fr_module, cust_name, addr1, tel) VALUES ('HQ', 'RCI', 'CD1', 'CB', 'Walk-in Customer', '2 Jalan Laut', '603-12345678')");
+            DbFixture.Sql("INSERT INTO CustCont (branch, source, doc_no, fr_module, cust_name, addr1, tel) VALUES ('HQ', 'RCI', 'CD1', 'CB', 'Walk-in Customer', '2 Jalan Laut', '603-12345678')");
             frmCustDt saved = new frmCustDt("HQ", "RCI", "CD1", "C001", "CB");
             Show(saved);
             Assert.Equal("Walk-in Customer", Find<TextBox>(saved, "txtName").Text);

@@ -90,7 +90,7 @@ namespace FinLib.Tests
     {
         static void AddSource(string code, string prefix, string dateFormat, int width)
         {
-            DbFixture.Execute(DbFixture.Databases[0], "INSERT INTO Source (branch, code, module, auto_no, prefix, date_format, max_width, ctrl_no, doc_ctrl, approve) "
+            DbFixture.Sql("INSERT INTO Source (branch, code, module, auto_no, prefix, date_format, max_width, ctrl_no, doc_ctrl, approve) "
                 + "VALUES ('HQ', '" + code + "', 'CB', true, '" + prefix + "', '" + dateFormat + "', " + width + ", 0, false, false)");
             Assert.True(MasterOpenTb.Source("HQ"));
         }
@@ -125,7 +125,7 @@ namespace FinLib.Tests
         public void ChkDocNoPrimarySkipsANumberInUse()
         {
             AddSource("TSK", "SK", "", 6);
-            DbFixture.Execute(DbFixture.Databases[0], "INSERT INTO CBBoth (branch, source, doc_no) VALUES ('HQ', 'TSK', 'SK0001')");
+            DbFixture.Sql("INSERT INTO CBBoth (branch, source, doc_no) VALUES ('HQ', 'TSK', 'SK0001')");
             string doc = "", newDoc = "";
             bool isPrimary = true;
             Assert.True(SqlUtil.GetNewDocNo(ref doc, "TSK"));

@@ -11,8 +11,6 @@ namespace FinLib.Tests
     [Collection("db")]
     public class SqlUtilTests
     {
-        static void Sql(string sql) => DbFixture.Execute(DbFixture.Databases[0], sql);
-
         public SqlUtilTests()
         {
             Assert.True(MasterOpenTb.Source("HQ"));
@@ -22,7 +20,7 @@ namespace FinLib.Tests
         [Fact]
         public void IsPeriodCloseChecksTheModuleFlagOfThePeriod()
         {
-            Sql("INSERT INTO Period (branch, std_date, end_date, closed_BL) VALUES ('HQ', '2020-01-01', '2020-12-31', 1) ON CONFLICT DO NOTHING");
+            DbFixture.Sql("INSERT INTO Period (branch, std_date, end_date, closed_BL) VALUES ('HQ', '2020-01-01', '2020-12-31', 1) ON CONFLICT DO NOTHING");
             Assert.True(SqlUtil.IsPeriodClose("BL", new DateTime(2020, 6, 1)));
             Assert.StartsWith("This transaction period has been closed.", SqlUtil.sErrMsg);
             Assert.True(SqlUtil.IsPeriodClose("BL", "01/Jun/2020"));
@@ -33,7 +31,7 @@ namespace FinLib.Tests
         [Fact]
         public void SourceAndSaleCodeRules()
         {
-            Sql("INSERT INTO Source (branch, code, module, auto_no, doc_ctrl, doc_type, approve) VALUES ('HQ', 'TDN', 'AR', false, true, 'Debit', true), "
+            DbFixture.Sql("INSERT INTO Source (branch, code, module, auto_no, doc_ctrl, doc_type, approve) VALUES ('HQ', 'TDN', 'AR', false, true, 'Debit', true), "
                 + "('HQ', 'TCN', 'AR', false, true, 'Credit', false) ON CONFLICT DO NOTHING");
             Assert.True(MasterOpenTb.Source("HQ"));
             Assert.Equal("D", SqlUtil.GetDocType("TDN"));
@@ -60,7 +58,7 @@ namespace FinLib.Tests
         [Fact]
         public void AccountInfoGivesTheControlAccountAndItsDescription()
         {
-            Sql("INSERT INTO Vendor VALUES ('HQ', 'V001', 'Sample Haulier', '1000', 0) ON CONFLICT DO NOTHING");
+            DbFixture.Sql("INSERT INTO Vendor VALUES ('HQ', 'V001', 'Sample Haulier', '1000', 0) ON CONFLICT DO NOTHING");
             string code = "", descr = "";
             Assert.True(SqlUtil.GetCustAcctInfo("C001", ref code, ref descr));
             Assert.Equal(new[] { "3000", "Trade Debtors" }, new[] { code, descr });
@@ -76,7 +74,7 @@ namespace FinLib.Tests
         [Fact]
         public void DocumentAndChequeChecks()
         {
-            Sql("INSERT INTO CBBoth (branch, source, doc_no, bank_code, acct_no, cheque_no) VALUES ('HQ', 'RCI', 'CHQ1', 'MBB', '5140-1234', 'Q100')");
+            DbFixture.Sql("INSERT INTO CBBoth (branch, source, doc_no, bank_code, acct_no, cheque_no) VALUES ('HQ', 'RCI', 'CHQ1', 'MBB', '5140-1234', 'Q100')");
             string doc = "CHQ1";
             Assert.False(SqlUtil.ChkDocExist("HQ", "Select * From CBBoth", "RCI", ref doc));
             Assert.Equal("Documents No Exist.", SqlUtil.sErrMsg);
@@ -100,11 +98,11 @@ namespace FinLib.Tests
         [Fact]
         public void OutstandingAmounts()
         {
-            Sql("INSERT INTO CustAcct (branch, code, terms_code, ctrl_acct, mthly_bill, total_out) VALUES ('HQ', 'C002', '30D', '3000', 1, 100)");
-            Sql("INSERT INTO InvArBoth (branch, source, doc_no, doc_type, cust_code, doc_date, rate, amount, note_amt) VALUES ('HQ', 'BMS', 'AR-C002', 'I', 'C002', current_date, 1, 500, 0)");
-            Sql("INSERT INTO CBBoth (branch, source, doc_no, cust_code, trx_type, doc_date, rate, amount) VALUES ('HQ', 'RCO', 'O-C002', 'C002', 'O', current_date, 1, 100), "
+            DbFixture.Sql("INSERT INTO CustAcct (branch, code, terms_code, ctrl_acct, mthly_bill, total_out) VALUES ('HQ', 'C002', '30D', '3000', 1, 100)");
+            DbFixture.Sql("INSERT INTO InvArBoth (branch, source, doc_no, doc_type, cust_code, doc_date, rate, amount, note_amt) VALUES ('HQ', 'BMS', 'AR-C002', 'I', 'C002', current_date, 1, 500, 0)");
+            DbFixture.Sql("INSERT INTO CBBoth (branch, source, doc_no, cust_code, trx_type, doc_date, rate, amount) VALUES ('HQ', 'RCO', 'O-C002', 'C002', 'O', current_date, 1, 100), "
                 + "('HQ', 'RCM', 'M-C002', 'C002', 'M', current_date, 1, 50)");
-            Sql("INSERT INTO CBItm (branch, source, doc_no, inv_source, inv_doc, amount) VALUES ('HQ', 'RCO', 'O-C002', 'BMS', 'X', 30)");
+            DbFixture.Sql("INSERT INTO CBItm (branch, source, doc_no, inv_source, inv_doc, amount) VALUES ('HQ', 'RCO', 'O-C002', 'BMS', 'X', 30)");
             Assert.True(MasterOpenTb.Customer("HQ"));
 
             double amount = 0;
@@ -119,7 +117,7 @@ namespace FinLib.Tests
             Assert.True(SqlUtil.UpdateCustAcctTtlOut("HQ", "C002", 10, 25, ref ds));
             Assert.Equal(115m, ds.Tables["CustAcct"].Rows[0]["total_out"]);
 
-            Sql("INSERT INTO Vendor VALUES ('HQ', 'V002', 'Sample Forwarder', '1000', 40)");
+            DbFixture.Sql("INSERT INTO Vendor VALUES ('HQ', 'V002', 'Sample Forwarder', '1000', 40)");
             Assert.True(MasterOpenTb.Vendor("HQ"));
             Assert.True(SqlUtil.UpdateVenTtlOut("HQ", "V002", 10, 30));
             Assert.Equal(60m, MasterAdapter.ds.Tables[MasterTBName.Vendor].Select("code = 'V002'")[0]["total_out"]);
@@ -128,7 +126,7 @@ namespace FinLib.Tests
         [Fact]
         public void UpdatePrintDataAndLastDayInYear()
         {
-            Sql("INSERT INTO InvArBoth (branch, source, doc_no, doc_date, printed, preprint_no) VALUES ('HQ', 'BMS', 'PRN1', current_date, 0, '')");
+            DbFixture.Sql("INSERT INTO InvArBoth (branch, source, doc_no, doc_date, printed, preprint_no) VALUES ('HQ', 'BMS', 'PRN1', current_date, 0, '')");
             DataTable hdr = DbFixture.Query("Select * From InvArBoth Where doc_no = 'PRN1'");
             hdr.Rows[0]["printed"] = 1;
             hdr.Rows[0]["preprint_no"] = "7";

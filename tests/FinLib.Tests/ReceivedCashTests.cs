@@ -1,4 +1,5 @@
 using System;
+using ra.ce.fin.blLib;
 using ra.ce.fin.finLib;
 using Xunit;
 
@@ -87,6 +88,23 @@ namespace FinLib.Tests
             string rc = " Where branch = 'HQ' and source = 'RCO' and doc_no = '" + receipt.document.docNo + "'";
             Assert.Equal("O", DbFixture.Scalar("Select trx_type From CBBoth" + rc));
             Assert.EndsWith("Pay For Invoice: " + invDoc, (string)DbFixture.Scalar("Select remark From CBHdr" + rc));
+        }
+
+        [Fact]
+        public void BLPostingRefusesAMissingAPostedAndAClosedPeriodBill()
+        {
+            DbFixture.Sql("INSERT INTO InvArBoth (branch, source, doc_no, doc_date, bil_posted) VALUES ('HQ', 'BMS', 'POSTED1', current_date, 1), ('HQ', 'BMS', 'CLOSED1', '2019-03-01', 0)");
+            DbFixture.Sql("INSERT INTO InvHdr (branch, source, doc_no, completed) VALUES ('HQ', 'BMS', 'CLOSED1', 1)");
+            DbFixture.Sql("INSERT INTO Period (branch, std_date, end_date, closed_BL) VALUES ('HQ', '2019-01-01', '2019-12-31', 1)");
+            BLPosting posting = new BLPosting();
+
+            Assert.False(posting.Start("HQ", "BMS", "NONE", false));
+            Assert.Equal("Bill NONE does not exist.", posting.errMsg);
+            Assert.False(posting.Start("HQ", "BMS", "POSTED1", false));
+            Assert.Equal("Bill POSTED1 has been posted.", posting.errMsg);
+            Assert.False(posting.Start("HQ", "BMS", "CLOSED1", false));
+            Assert.StartsWith("This transaction period has been closed.", posting.errMsg);
+            Assert.True(posting.UpdatePostingTb());
         }
     }
 }

@@ -6,7 +6,7 @@ using ra.ce.fin.finLib;
 
 namespace ra.ce.fin.finLib.Example
 {
-    /// <summary>Uses FinLib as the product does: opens the databases, receives cash for a new invoice, opens the two dialogs.</summary>
+    /// <summary>Uses FinLib as the product does: opens the databases, receives cash for a new invoice, opens the bill lookup and the receipt's customer detail.</summary>
     static class Program
     {
         static void Main()
@@ -49,7 +49,7 @@ namespace ra.ce.fin.finLib.Example
             Console.WriteLine("Receipt: " + receipt.document.source + " " + receipt.document.docNo);
             Console.WriteLine("Amount:  " + words);
 
-            frmULookupDoc lookup = new frmULookupDoc("CBRC");
+            frmULookupDoc lookup = new frmULookupDoc("BL");
             lookup.ShowDialog();
             Console.WriteLine(lookup.bSelected ? "Picked:  " + string.Join(" | ", lookup.sSelected) : "Picked:  nothing");
             new frmCustDt(receipt.document.branch, receipt.document.source, receipt.document.docNo, receipt.customer.custCode, "CB").ShowDialog();

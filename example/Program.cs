@@ -6,7 +6,7 @@ using ra.ce.fin.finLib;
 
 namespace ra.ce.fin.finLib.Example
 {
-    /// <summary>Uses FinLib as the product does: opens the databases, receives cash for a new invoice, opens the bill lookup and the receipt's customer detail.</summary>
+    /// <summary>Uses FinLib as the product does: opens the databases, receives cash for a new invoice, opens the two dialogs.</summary>
     static class Program
     {
         static void Main()

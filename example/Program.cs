@@ -9,6 +9,7 @@ namespace ra.ce.fin.finLib.Example
     /// <summary>Uses FinLib as the product does: opens the databases, receives cash for a new invoice, opens the two dialogs.</summary>
     static class Program
     {
+        [STAThread]
         static void Main()
         {
             NameValueCollection config = ConfigurationManager.AppSettings;

@@ -173,11 +173,11 @@ namespace ra.ce.fin.finLib
                         sEng = sEng.Replace(tempStr, "");
                         if (nParseCent == 1)
                         {
-                            sTemp = "and " + sTemp + " Cent ";
+                            sTemp = (sEng == "" ? "" : "and ") + sTemp + " Cent ";
                         }
                         else
                         {
-                            sTemp = "and " + sTemp + " Cents ";
+                            sTemp = (sEng == "" ? "" : "and ") + sTemp + " Cents ";
                         }
 
                     }
@@ -353,11 +353,11 @@ namespace ra.ce.fin.finLib
                         sEng = sEng.Replace(tempStr, "");
                         if (nParseCent == 1)
                         {
-                            sTemp = "and " + sTemp + " Cent ";
+                            sTemp = (sEng == "" ? "" : "and ") + sTemp + " Cent ";
                         }
                         else
                         {
-                            sTemp = "and " + sTemp + " Cents ";
+                            sTemp = (sEng == "" ? "" : "and ") + sTemp + " Cents ";
                         }
                     }
                     else

@@ -68,7 +68,7 @@ namespace ra.ce.fin.finLib
         public Boolean ReceivedCash(ref ReceiptInfo receipt, 
                                 ref String invSource, ref String invDoc)
         {
-            Boolean flag = false; Boolean flag2 = true; Boolean flag3 = true;
+            Boolean flag = false; Boolean flag2 = true; Boolean flag3 = false;
             String remark = "";
 
             try

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
+using ra.ce.common.ceSqlMethod;
 using ra.ce.fin.finLib;
 using ra.ce.fin.finMasterLib;
 using Xunit;
@@ -65,6 +66,34 @@ namespace FinLib.Tests
         }
 
         [Fact]
+        public void DateFilterListsDocumentsOnTheFromDate()
+        {
+            DbFixture.Sql("INSERT INTO InvArBoth (branch, source, doc_no, doc_type, cust_code, doc_date, amount, paid_amt, note_amt, fr_module, status) VALUES "
+                + "('HQ', 'BMS', 'FD1', 'I', 'C001', date_trunc('month', current_date), 10, 0, 0, 'BL', 'A')");
+            foreach (string module in new[] { "BL", "ARORGDOC" })
+            {
+                frmULookupDoc lookup = new frmULookupDoc(module, "C001", "");
+                Show(lookup);
+                Assert.Contains("FD1", Grid(lookup).Rows.Select(r => r.Cells["doc_no"].Text));
+                lookup.Close();
+            }
+        }
+
+        [Fact]
+        public void POLookupNarrowsByVendor()
+        {
+            DbFixture.Sql("INSERT INTO Vendor VALUES ('HQ', 'V101', 'Alpha Haulier', '1000', 0), ('HQ', 'V102', 'Beta Shipping', '1000', 0)");
+            DbFixture.Sql("INSERT INTO POHdr VALUES ('HQ', 'PO', 'PO1', current_date, 'V101', 10), ('HQ', 'PO', 'PO2', current_date, 'V102', 20)");
+            frmULookupDoc lookup = new frmULookupDoc("PO");
+            Show(lookup);
+            lookup.cboField.SelectedIndex = 1;
+            lookup.txtCriteria.Text = "Beta";
+            lookup.butFind.PerformClick();
+            Assert.Equal(new[] { "PO2" }, Grid(lookup).Rows.Select(r => r.Cells["doc_no"].Text));
+            lookup.Close();
+        }
+
+        [Fact]
         public void EveryLookupModuleRunsItsQueryAndLaysOutItsGrid()
         {
             string[][] modules = { new[] { "Contra", "" }, new[] { "CVContra", "" }, new[] { "CBRC", "" }, new[] { "CBPV", "" }, new[] { "AR", "" },
@@ -83,7 +112,9 @@ namespace FinLib.Tests
         [Fact]
         public void CustomerDetailShowsAndSavesTheDocumentContact()
         {
-            DbFixture.Sql("INSERT INTO CustCont (branch, source, doc_no, fr_module, cust_name, addr1, tel) VALUES ('HQ', 'RCI', 'CD1', 'CB', 'Walk-in Customer', '2 Jalan Laut', '603-12345678')");
+            DbFixture.Sql("INSERT INTO CustCont (branch, source, doc_no, fr_module, cust_name, addr1, tel) VALUES ('HQ', 'RCI', 'CD1', 'CB', 'Walk-in Customer', '2 Jalan Laut', '603-12345678'), "
+                + "('HQ', 'RCI', 'CD0', 'CB', 'Other Customer', '', '')");
+            Assert.True(sqlFinance.OpenTable(MasterTBName.CustomerCont, "Select * From CustCont Order By doc_no", ref MasterAdapter.ds));
             frmCustDt saved = new frmCustDt("HQ", "RCI", "CD1", "C001", "CB");
             Show(saved);
             Assert.Equal("Walk-in Customer", Find<TextBox>(saved, "txtName").Text);

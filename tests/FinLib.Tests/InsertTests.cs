@@ -40,6 +40,27 @@ namespace FinLib.Tests
         }
 
         [Fact]
+        public void InsertBLBooksTheTaxOfAForeignItemInTheDocumentCurrency()
+        {
+            InvInfo inv = ReceivedCashTests.Invoice(200);
+            inv.items.Clear();
+            ItmInfo handling = ReceivedCashTests.Item(1, "HDL", 50);
+            handling.amount.curr = "USD";
+            handling.amount.rate = 4;
+            inv.items.Add(handling);
+            clsInsertBL bl = new clsInsertBL();
+
+            Assert.True(bl.Start(inv), bl.errMsg);
+            sqlFinance.BeginTrans();
+            Assert.True(bl.UpdateAll(), bl.errMsg);
+            sqlFinance.CommitTrans();
+
+            string where = " Where branch = 'HQ' and source = 'BMS' and doc_no = '" + bl.invDoc + "'";
+            Assert.Equal(12m, DbFixture.Scalar("Select tax From InvHdr" + where));
+            Assert.Equal(12m, DbFixture.Scalar("Select amount From InvItm" + where + " and sales_code = 'SVT'"));
+        }
+
+        [Fact]
         public void InsertBLWantsACurrency()
         {
             string curr = FinancialSetting.sDefaultCurr;

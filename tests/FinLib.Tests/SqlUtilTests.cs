@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using ra.ce.common;
 using ra.ce.fin.finLib;
@@ -49,6 +50,10 @@ namespace FinLib.Tests
             Assert.True(SqlUtil.IsSaleTax(ref rate, "HDL"));
             Assert.Equal(0.06, rate);
             Assert.False(SqlUtil.IsSaleTax(ref rate, "FRT"));
+            DbFixture.Sql("INSERT INTO SaleCode VALUES ('HQ', 'HDH', 'Handling', true, 6.5) ON CONFLICT DO NOTHING");
+            Assert.True(MasterOpenTb.SaleCode("HQ"));
+            Assert.True(SqlUtil.IsSaleTax(ref rate, "HDH"));
+            Assert.Equal(0.065, rate);
             Assert.True(SqlUtil.CalcTax("HQ", "HDL", 55.55, ref tax));
             Assert.Equal(3.33, tax);
             Assert.False(SqlUtil.CalcTax("HQ", "NONE", 10, ref tax));
@@ -154,6 +159,16 @@ namespace FinLib.Tests
             Assert.True(actv.SaveMatchDocActivities(doc.Rows[0], "AR", TransActv_Tables.InvArMatchActv, true, false));
             Assert.True(actv.SaveMatchDocActivities(doc.Rows[0], "AR", TransActv_Tables.InvArMatchActv, false, true));
             Assert.Equal("MATCHDOC,UNMATCH", DbFixture.Scalar("Select string_agg(activities, ',' Order By activities) From InvArMatchActv Where inv_doc = 'INV1'"));
+
+            doc.Rows[0]["inv_doc"] = "INV2";
+            doc.Rows[0]["note_doc_date"] = new DateTime(2026, 1, 15);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            bool saved = false;
+            try { Assert.Empty(DbFixture.MessagesOf(() => saved = actv.SaveMatchDocActivities(doc.Rows[0], "AR", TransActv_Tables.InvArMatchActv, true, false))); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.True(saved);
+            Assert.Equal(new DateTime(2026, 1, 15), DbFixture.Scalar("Select note_doc_date From InvArMatchActv Where inv_doc = 'INV2'"));
         }
     }
 }

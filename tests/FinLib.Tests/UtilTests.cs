@@ -31,7 +31,7 @@ namespace FinLib.Tests
             Assert.Equal("One Million Only", Words(1000000));
             Assert.Equal("One Billion Only", Words(1000000000));
             Assert.Equal("Three Million Four Thousand and Ten Cents Only", Words(3004000.10));
-            Assert.Equal("and One Cent Only", Words(0.01));
+            Assert.Equal("One Cent Only", Words(0.01));
         }
 
         [Fact]

@@ -281,7 +281,7 @@ namespace ra.ce.fin.finLib
                     break;
                 case "PO":
                     this.cboField.Items.Add("Document No");
-                    this.cboField.Items.Add("Condition");
+                    this.cboField.Items.Add("Vendor");
                     break;
                 case "PRDO":
                     this.cboField.Items.Add("Document No");
@@ -657,14 +657,14 @@ namespace ra.ce.fin.finLib
             {
                 if (chkByDate.Checked)
                 {
-                    sReturn = sReturn + " AND doc_date > '" + this.dtpFr.Value.ToString("dd/MMM/yyyy") + "' and doc_date <= '" + this.dtpTo.Value.ToString("dd/MMM/yyyy") + "'";
+                    sReturn = sReturn + " AND doc_date >= '" + this.dtpFr.Value.ToString("dd/MMM/yyyy") + "' and doc_date <= '" + this.dtpTo.Value.ToString("dd/MMM/yyyy") + "'";
                 }
             }
             else
             {
                 if (chkByDate.Checked)
                 {
-                    sReturn = sReturn + " AND doc_date > '" + this.dtpFr.Value.ToString("dd/MMM/yyyy") + "' and doc_date <= '" + this.dtpTo.Value.ToString("dd/MMM/yyyy") + "' and round(amount - paid_amt + note_amt,2) > 0";
+                    sReturn = sReturn + " AND doc_date >= '" + this.dtpFr.Value.ToString("dd/MMM/yyyy") + "' and doc_date <= '" + this.dtpTo.Value.ToString("dd/MMM/yyyy") + "' and round(amount - paid_amt + note_amt,2) > 0";
                 }
                 else
                     sReturn += " AND round(amount - paid_amt + note_amt,2) > 0";
@@ -1263,7 +1263,7 @@ namespace ra.ce.fin.finLib
             }
 
             if (this.chkByDate.Checked)
-                sReturn = sReturn + " AND (" + tbname + ".doc_date > '" + this.dtpFr.Value.ToString("dd/MMM/yyyy") + "') and (" + tbname + ".doc_date <= '" + this.dtpTo.Value.ToString("dd/MMM/yyyy") + "')";
+                sReturn = sReturn + " AND (" + tbname + ".doc_date >= '" + this.dtpFr.Value.ToString("dd/MMM/yyyy") + "') and (" + tbname + ".doc_date <= '" + this.dtpTo.Value.ToString("dd/MMM/yyyy") + "')";
 
             return sReturn;
         }

@@ -660,7 +660,7 @@ namespace ra.ce.fin.finLib
                     {
                         rc = true;
                         if (double.Parse(dr[0]["tax_rate"].ToString()) > 0)
-                            dTax = Math.Round(double.Parse(dr[0]["tax_rate"].ToString()) / 100, 2);
+                            dTax = Math.Round(double.Parse(dr[0]["tax_rate"].ToString()), 2) / 100;
                     }
                     else
                         rc = false;
@@ -952,7 +952,7 @@ namespace ra.ce.fin.finLib
                 else
                 {
                     // Duplicated record exist, check whether the duplicate record belong to current record.
-                    if (ds.Tables["CBBoth"].Rows[0]["source"].ToString() == cbSource &&
+                    if (ds.Tables["CBBoth"].Rows.Count == 1 && ds.Tables["CBBoth"].Rows[0]["source"].ToString() == cbSource &&
                         ds.Tables["CBBoth"].Rows[0]["doc_no"].ToString() == cbDoc)
                     {
                         bPrim = true;
@@ -1107,7 +1107,7 @@ namespace ra.ce.fin.finLib
                 sqlSrc = "Select  branch, doc_no, batch_no, trx_type, inv_type, doc_type, cust_code, trx_date, doc_date, curr, rate, amount, note_amt, paid_amt, ref_no, approved, "
                    + " printed, full_paid_on, paid, statistic, is_draft, inv_is_draft, is_dispute, fr_module, bil_posted, ar_posted, cancel, status, preprint_no, is_cms, "
                    + " source "
-                   + " from InvArBoth WHERE branch = '" + Profile.pBranch + "' AND cust_code = '" + SqlLiteral(sCust) + "'"
+                   + " from InvArBoth WHERE branch = '" + SqlLiteral(sBranch) + "' AND cust_code = '" + SqlLiteral(sCust) + "'"
                    + " AND ((doc_type = 'I') OR (doc_type <> 'I' and note_amt = 0)) "
                    + "AND full_paid_on is null";
 
@@ -1153,10 +1153,10 @@ namespace ra.ce.fin.finLib
                 }
 
                 // If any open apply in other source
-                CalcTtlApplyOpen(sBranch, sCust, ref dOpenAmt);
+                if (!CalcTtlApplyOpen(sBranch, sCust, ref dOpenAmt)) return bErr;
 
                 // If any misc apply
-                CalcTtlMisc(sBranch, sCust, ref dNoteAmt);
+                if (!CalcTtlMisc(sBranch, sCust, ref dNoteAmt)) return bErr;
 
                 dAmount = dAmount - dOpenAmt - dNoteAmt;
                 bErr = true;

@@ -26,6 +26,7 @@ namespace ra.ce.fin.finLib
 			bool ret = false;		
 			string sql = "";
 			TransActv_Fields Fields = UpdateDataRowToFields(dr, ModuleID, lCreateDoc, lPostDoc);
+			if (Fields == null) return ret;
 
 			string oper = CheckTransActvDataExits(Fields, DBTableName)?"EDIT":"NEW";
 			if (oper == "NEW")
@@ -106,7 +107,7 @@ namespace ra.ce.fin.finLib
 			if (!sqlFinance.OpenTableWithSP_Params(sqlFinance.SqlDatabaseName, SPName, SPName, ref DBDataset))
 			{
 				StdMsgBox.GeneralErr(sqlFinance.GetErrorMsg, "UpdateCreatedDocInfo");						
-				return ret;
+				return null;
 			}
 			if (lCreateDoc)
 			{
@@ -167,6 +168,7 @@ namespace ra.ce.fin.finLib
 			bool ret = false;		
 			string sql = "";
 			MatchDocActv_Fields Fields = UpdateMatchDataRowToFields(dr, ModuleID, lMatchDoc, lRemoveDoc);
+			if (Fields == null) return ret;
 
 			string oper = CheckMatchActvDataExits(Fields, DBTableName)?"EDIT":"NEW";
 			if (oper == "NEW")
@@ -177,7 +179,7 @@ namespace ra.ce.fin.finLib
 					@" ('" + SqlStr(Profile.pBranch) + @"','" + SqlStr(Fields.inv_source) + @"','" +
 					SqlStr(Fields.inv_doc) + @"','" + SqlStr(Fields.note_source) + @"', " +
 					@" '" + SqlStr(Fields.note_doc) + "', '" + 
-					Fields.note_doc_date + @"','" +
+					Fields.note_doc_date.ToString("dd/MMM/yyyy") + @"','" +
 					SqlStr(Fields.doc_type) + @"','" +
 					SqlStr(Fields.match_by) + @"',  '" +
 					Fields.activities_date.ToString("dd/MMM/yyyy hh:mm:ss tt") + @"','" +
@@ -192,6 +194,7 @@ namespace ra.ce.fin.finLib
 						"' and inv_doc ='" + SqlStr(Fields.inv_doc) +
 						"'  and note_source ='" + SqlStr(Fields.note_source) +
 						"' and note_doc='" + SqlStr(Fields.note_doc) +
+						"' and branch='" + SqlStr(Profile.pBranch) +
 						"' ";
 			}
 
@@ -222,7 +225,7 @@ namespace ra.ce.fin.finLib
 			if (!sqlFinance.OpenTableWithSP_Params(sqlFinance.SqlDatabaseName, SPName, SPName, ref DBDataset))
 			{
 				StdMsgBox.GeneralErr(sqlFinance.GetErrorMsg, "UpdateMatchDataRowToFields");						
-				return ret;
+				return null;
 			}
 			if (DBDataset.Tables[SPName].Rows.Count>0)
 			{

@@ -338,7 +338,7 @@ namespace ra.ce.fin.finLib
 			else
 			{
 				DataRow[] dr;
-				dr = MasterAdapter.ds.Tables["custcont"].Select();
+				dr = MasterAdapter.ds.Tables["custcont"].Select(" branch ='"+sBranch+"' and source = '"+sSource+"' and doc_no='"+sDoc+"' and fr_module = '"+sModule+"'");
 				
 				txtBillAdd1.Text=dr[0]["addr1"].ToString();
 				txtBillAdd2.Text=dr[0]["addr2"].ToString();
@@ -366,8 +366,7 @@ namespace ra.ce.fin.finLib
 		{
 			try
 			{	
-				SaveRec();
-				this.Close();
+				if(SaveRec()) this.Close();
 			}
 			catch(Exception exc)
 			{

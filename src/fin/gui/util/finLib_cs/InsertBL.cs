@@ -277,7 +277,7 @@ namespace ra.ce.fin.finLib
                 foreach (ItmInfo itm in doc.items)
                     tempAmt += (itm.amount.amt * itm.amount.rate);
 
-                if (tempAmt != doc.amount.amt)
+                if (Math.Round(tempAmt, 2) != Math.Round(doc.amount.amt, 2))
                     bCompleted = false;
 
                 bRes = true;
@@ -587,7 +587,7 @@ namespace ra.ce.fin.finLib
                         errMsg = SqlUtil.sErrMsg; return bRes;
                     }
 
-                    dTotalTax = dTotalTax + dTax;
+                    dTotalTax = dTotalTax + (itm.amount.curr == doc.amount.curr ? dTax : dTax * itm.amount.rate / doc.amount.rate);
                     dr["tax_amt"] = dTax;
 
                     dr["qty"] = (itm.quantity.qty == 0 ? 1 : itm.quantity.qty);

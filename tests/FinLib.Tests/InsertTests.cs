@@ -130,7 +130,7 @@ namespace FinLib.Tests
             Assert.Equal(DateTime.Today.ToString("yyMM"), row[0]["format"]);
             int ctrlNo = 0;
             Assert.True(SqlUtil.GetCtrlNo("HQ", "TDF", "yyMM", ref ctrlNo));
-            Assert.Equal(1, ctrlNo);
+            Assert.Equal(2, ctrlNo);
         }
 
         [Fact]
@@ -156,6 +156,14 @@ namespace FinLib.Tests
             Assert.False(isPrimary);
             Assert.Equal("SK0002", newDoc);
             Assert.Equal(2, MasterAdapter.ds.Tables[MasterTBName.Source].Select("code = 'TSK'")[0]["ctrl_no"]);
+
+            AddSource("TSD", "D", "yyMM", 9);
+            string dated = "D" + DateTime.Today.ToString("yyMM") + "0001";
+            DbFixture.Sql("INSERT INTO CBBoth (branch, source, doc_no) VALUES ('HQ', 'TSD', '" + dated + "')");
+            Assert.True(SqlUtil.GetNewDocNo(ref doc, "TSD"));
+            Assert.Equal(dated, doc);
+            Assert.True(SqlUtil.ChkDocNoPrimary("HQ", "TSD", doc, "", "CB", ref newDoc, ref isPrimary));
+            Assert.Equal("D" + DateTime.Today.ToString("yyMM") + "0002", newDoc);
         }
     }
 }

@@ -215,13 +215,17 @@ namespace ra.ce.fin.finLib
 		
             try	
             {
-                MasterAdapter.SetSourceAutoNoAd();
-                sqlSrcAuto="Select  branch, year1, source, format, ctrl_no from SourceAutoNo where branch = '" + SqlLiteral(branch) +"'";
-
-                if(!sqlFinance.OpenTable("SourceAutoNo",sqlSrcAuto,ref MasterAdapter.ds, ref MasterAdapter.adSourceAutoNo))
+                // Numbers taken and not yet saved stay: the table is read again only when it holds none.
+                if (!MasterAdapter.ds.Tables.Contains(MasterTBName.sourceAutoNo) || MasterAdapter.ds.Tables[MasterTBName.sourceAutoNo].GetChanges() == null)
                 {
-                    sErrMsg = sqlFinance.GetErrorMsg;
-                    return bErr;
+                    MasterAdapter.SetSourceAutoNoAd();
+                    sqlSrcAuto="Select  branch, year1, source, format, ctrl_no from SourceAutoNo where branch = '" + SqlLiteral(branch) +"'";
+
+                    if(!sqlFinance.OpenTable("SourceAutoNo",sqlSrcAuto,ref MasterAdapter.ds, ref MasterAdapter.adSourceAutoNo))
+                    {
+                        sErrMsg = sqlFinance.GetErrorMsg;
+                        return bErr;
+                    }
                 }
 			
                 DataTable table = MasterAdapter.ds.Tables[MasterTBName.sourceAutoNo];

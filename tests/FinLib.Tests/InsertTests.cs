@@ -16,7 +16,10 @@ namespace FinLib.Tests
         {
             InvInfo inv = ReceivedCashTests.Invoice(150);
             inv.items.Clear();
-            inv.items.Add(ReceivedCashTests.Item(1, "HDL", 50));
+            ItmInfo handling = ReceivedCashTests.Item(1, "HDL", 50);
+            handling.amount.curr = "USD";
+            handling.amount.rate = 4;
+            inv.items.Add(handling);
             ItmInfo freight = ReceivedCashTests.Item(2, "FRT", 100);
             freight.containers.Add(new ContainerInfo { jobNo = "J1", contNo = "TGHU1234567", contSize = "20" });
             inv.items.Add(freight);
@@ -32,32 +35,11 @@ namespace FinLib.Tests
             DataTable items = DbFixture.Query("Select sales_code, sales_descr, tax_amt, amount From InvItm" + where + " Order By line_no");
             Assert.Equal(new object[] { "HDL", "Handling", 3m, 50m }, items.Rows[0].ItemArray);
             Assert.Equal(0m, items.Rows[1]["tax_amt"]);
-            Assert.Equal(new object[] { "SVT", "Service Tax", 0m, 3m }, items.Rows[2].ItemArray);
-            Assert.Equal(3m, DbFixture.Scalar("Select tax From InvHdr" + where));
+            Assert.Equal(new object[] { "SVT", "Service Tax", 0m, 12m }, items.Rows[2].ItemArray);
+            Assert.Equal(12m, DbFixture.Scalar("Select tax From InvHdr" + where));
             Assert.Equal("00", DbFixture.Scalar("Select sub_job From InvJob" + where + " and job_no = 'J1'"));
             Assert.Equal("Freight", DbFixture.Scalar("Select descr From InvJobCont" + where + " and cont_no = 'TGHU1234567' and sub_job = '00'"));
             Assert.Equal(bl.invDoc, "MS" + Convert.ToString(DbFixture.Scalar("Select ctrl_no From Source Where branch = 'HQ' and code = 'BMS'")).PadLeft(6, '0'));
-        }
-
-        [Fact]
-        public void InsertBLBooksTheTaxOfAForeignItemInTheDocumentCurrency()
-        {
-            InvInfo inv = ReceivedCashTests.Invoice(200);
-            inv.items.Clear();
-            ItmInfo handling = ReceivedCashTests.Item(1, "HDL", 50);
-            handling.amount.curr = "USD";
-            handling.amount.rate = 4;
-            inv.items.Add(handling);
-            clsInsertBL bl = new clsInsertBL();
-
-            Assert.True(bl.Start(inv), bl.errMsg);
-            sqlFinance.BeginTrans();
-            Assert.True(bl.UpdateAll(), bl.errMsg);
-            sqlFinance.CommitTrans();
-
-            string where = " Where branch = 'HQ' and source = 'BMS' and doc_no = '" + bl.invDoc + "'";
-            Assert.Equal(12m, DbFixture.Scalar("Select tax From InvHdr" + where));
-            Assert.Equal(12m, DbFixture.Scalar("Select amount From InvItm" + where + " and sales_code = 'SVT'"));
         }
 
         [Fact]

@@ -275,7 +275,7 @@ namespace ra.ce.fin.finLib
                 if (doc.items.Count == 0) bCompleted = false;
 
                 foreach (ItmInfo itm in doc.items)
-                    tempAmt += (itm.amount.amt * itm.amount.rate);
+                    tempAmt += (itm.amount.curr == doc.amount.curr ? itm.amount.amt : itm.amount.amt * itm.amount.rate / doc.amount.rate);
 
                 if (Math.Round(tempAmt, 2) != Math.Round(doc.amount.amt, 2))
                     bCompleted = false;

@@ -383,7 +383,7 @@ namespace ra.ce.fin.finLib
 
         public static int getMonthDate(String docDt, String asAtDt)
         {
-            int i_year = 0, i_yearchk = 0, yeardiff = 0;
+            int i_year = 0, i_yearchk = 0;
             int i_month = 0, i_monthchk = 0;
             int monthdate = 0;
             int start_month = 0;

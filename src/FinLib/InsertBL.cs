@@ -552,7 +552,7 @@ namespace ra.ce.fin.finLib
         {
             bool bRes = false;
             DataRow dr = null;
-            DataRow dr1 = null;
+            DataRow drCont = null;
             double dTax = 0;
             int iMaxLn = 0;
 
@@ -598,27 +598,27 @@ namespace ra.ce.fin.finLib
 
                     foreach (ContainerInfo ct in itm.containers)
                     {
-                        dr1 = ds.Tables["InvJobCont"].NewRow();
-                        dr1["branch"] = doc.document.branch;
-                        dr1["source"] = doc.document.source;
-                        dr1["doc_no"] = doc.document.docNo;
-                        dr1["job_no"] = ct.jobNo;
-                        dr1["sub_job"] = ct.subJob;
-                        dr1["line_no"] = itm.lineNo;
-                        dr1["sales_code"] = itm.code;
+                        drCont = ds.Tables["InvJobCont"].NewRow();
+                        drCont["branch"] = doc.document.branch;
+                        drCont["source"] = doc.document.source;
+                        drCont["doc_no"] = doc.document.docNo;
+                        drCont["job_no"] = ct.jobNo;
+                        drCont["sub_job"] = ct.subJob;
+                        drCont["line_no"] = itm.lineNo;
+                        drCont["sales_code"] = itm.code;
 
                         if (itm.code != "" && itm.descr == "")
-                            dr1["descr"] = MasterGetDescr.SaleCode(doc.document.branch, itm.code);
+                            drCont["descr"] = MasterGetDescr.SaleCode(doc.document.branch, itm.code);
                         else
-                            dr1["descr"] = itm.descr;
+                            drCont["descr"] = itm.descr;
 
-                        dr1["cont_no"] = ct.contNo; ;
-                        dr1["cont_size"] = ct.contSize;
-                        dr1["curr"] = ct.chgr.curr;
-                        dr1["rate"] = ct.chgr.rate;
-                        dr1["amount"] = ct.chgr.amt;
+                        drCont["cont_no"] = ct.contNo;
+                        drCont["cont_size"] = ct.contSize;
+                        drCont["curr"] = ct.chgr.curr;
+                        drCont["rate"] = ct.chgr.rate;
+                        drCont["amount"] = ct.chgr.amt;
 
-                        ds.Tables["InvJobCont"].Rows.Add(dr1);                       
+                        ds.Tables["InvJobCont"].Rows.Add(drCont);                       
                     }
                 }
 

@@ -68,18 +68,17 @@ namespace ra.ce.fin.finLib
         public Boolean ReceivedCash(ref ReceiptInfo receipt, 
                                 ref String invSource, ref String invDoc)
         {
-            Boolean flag = false; Boolean flag2 = true; Boolean flag3 = false;
+            Boolean flag = false; Boolean bPosted = false;
             String remark = "";
 
             try
             {
                 clsInsertBL clsInsertBL = new clsInsertBL();
 
-                BLPosting bLPosting = new BLPosting();
+                BLPosting blPosting = new BLPosting();
 
                 if (receipt.payment.invoices.Count > 0)
                 {
-                    flag2 = true;
                     if (!clsInsertBL.Start(receipt.payment.invoices.GetItm(0)))
                     {
                         errMsg = clsInsertBL.errMsg;
@@ -101,7 +100,7 @@ namespace ra.ce.fin.finLib
                     }
                     ceSqlMethod.sqlFinance.CommitTrans();
 
-                    if (!bLPosting.Start(receipt.document.branch,
+                    if (!blPosting.Start(receipt.document.branch,
                                         clsInsertBL.invSource,
                                         clsInsertBL.invDoc, false))
                     {
@@ -110,7 +109,7 @@ namespace ra.ce.fin.finLib
                         receipt.payment.trxType = "O";
                         receipt.payment.invoices.RemoveAt(0);
                     }
-                    else flag3 = true;
+                    else bPosted = true;
 
                 }
 
@@ -124,9 +123,9 @@ namespace ra.ce.fin.finLib
                 receipt.document.docNo = clsInsertCB.docNo;
 
                 ceSqlMethod.sqlFinance.BeginTrans();
-                if (flag3)
+                if (bPosted)
                 {
-                    if (!bLPosting.UpdatePostingTb())
+                    if (!blPosting.UpdatePostingTb())
                     {
                         ceSqlMethod.sqlFinance.RollbackTrans();
                         return flag;

@@ -37,7 +37,7 @@ namespace ra.ce.fin.finLib
 		string sSource;
 		string sDoc;
 		string sCode;
-		bool sAdd;
+		bool bNewRec;
 		string sModule;
 
 		public frmCustDt(string branch,string source,string doc,string code,string module)
@@ -319,13 +319,13 @@ namespace ra.ce.fin.finLib
 
 		   if(MasterAdapter.ds.Tables["custcont"].Rows.Count==0) 
 		   {
-		       sAdd = true;
+		       bNewRec = true;
 		   }
 		   return true;
 		}
 		private void LoadRec()
 		{
-			if(sAdd)
+			if(bNewRec)
 			{
 				txtBillAdd1.Text="";
 				txtBillAdd2.Text="";

@@ -191,7 +191,7 @@ namespace ra.ce.fin.finLib
                             }
                             else
                                 // If any record exist for the this key ( year, source, format)
-                                drSrcAuto["ctrl_no"] = ConvertUtil.ConvertObjToInt(((DataRow)drSrcAuto)["ctrl_no"]) + 1;
+                                drSrcAuto["ctrl_no"] = ConvertUtil.ConvertObjToInt(drSrcAuto["ctrl_no"]) + 1;
                         }
                     }
                     bErr = true;
@@ -240,7 +240,7 @@ namespace ra.ce.fin.finLib
                 if(drSrcAuto==null)
                     ctrlNo = 0;
                 else 
-                    ctrlNo = ConvertUtil.ConvertObjToInt(((DataRow)drSrcAuto)["ctrl_no"]);
+                    ctrlNo = ConvertUtil.ConvertObjToInt(drSrcAuto["ctrl_no"]);
                 
                 ctrlNo = ctrlNo + 1;
                 bErr = true;
@@ -428,48 +428,48 @@ namespace ra.ce.fin.finLib
                 else
                 {
                     bool exit = false;
-                    string DocNo1 = DocNo;
+                    string nextDocNo = DocNo;
                     while (!exit)
                     {
                         switch (Module)
                         {
                             case "BL":
                                 checkPrim = "Select count(*) From InvArBoth Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                     "' and doc_no ='" + SqlLiteral(DocNo1) + "'";
+                                     "' and doc_no ='" + SqlLiteral(nextDocNo) + "'";
                                 break;
                             case "CB":
                                 checkPrim = "Select count(*) From CBBoth Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                     "' and doc_no ='" + SqlLiteral(DocNo1) + "'";
+                                     "' and doc_no ='" + SqlLiteral(nextDocNo) + "'";
 
                                 break;
                             case "AR":
                                 checkPrim = "Select count(*) From InvArBoth Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                 "' and doc_no ='" + SqlLiteral(DocNo1) + "'";
+                                 "' and doc_no ='" + SqlLiteral(nextDocNo) + "'";
 
                                 break;
                             case "RJ":
                                 checkPrim = "Select count(*) From AdjHdr Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                 "' and doc_no ='" + SqlLiteral(DocNo1) + "' and type = 'R'";
+                                 "' and doc_no ='" + SqlLiteral(nextDocNo) + "' and type = 'R'";
 
                                 break;
                             case "PJ":
                                 checkPrim = "Select count(*) From AdjHdr Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                 "' and doc_no ='" + SqlLiteral(DocNo1) + "' and type = 'P'";
+                                 "' and doc_no ='" + SqlLiteral(nextDocNo) + "' and type = 'P'";
 
                                 break;
                             case "AP":
                                 checkPrim = "Select count(*) From DMAPBoth Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                 "' and doc_no ='" + SqlLiteral(DocNo1) + "'";
+                                 "' and doc_no ='" + SqlLiteral(nextDocNo) + "'";
 
                                 break;
                             case "GL":
                                 checkPrim = "Select count(*) From HGLHdr Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                     "' and doc_no ='" + SqlLiteral(DocNo1) + "'";
+                                     "' and doc_no ='" + SqlLiteral(nextDocNo) + "'";
 
                                 break;
                             case "AM":
                                 checkPrim = "Select count(*) From HGLHdr Where branch='" + SqlLiteral(branch) + "' and source = '" + SqlLiteral(Source) +
-                                "' and doc_no ='" + SqlLiteral(DocNo1) + "'";
+                                "' and doc_no ='" + SqlLiteral(nextDocNo) + "'";
 
                                 break;
 
@@ -480,7 +480,7 @@ namespace ra.ce.fin.finLib
 
                         if (!sqlFinance.ChkPrimary(checkPrim))
                         {
-                            if (!GetNewDocNo(ref DocNo1, Source))
+                            if (!GetNewDocNo(ref nextDocNo, Source))
                                 return flag;
                         }
                         else
@@ -489,12 +489,12 @@ namespace ra.ce.fin.finLib
                             break;
                         }
                     }
-                    if (DocNo1.Equals(DocNo))
+                    if (nextDocNo.Equals(DocNo))
                         isPrimary = true;
                     else
                     {
                         isPrimary = false;
-                        NewDocNo = DocNo1;
+                        NewDocNo = nextDocNo;
                     }
                     flag = true;
                 }
@@ -530,7 +530,6 @@ namespace ra.ce.fin.finLib
                     return flag;
                 }
                 bool exit = false;
-                string DocNo1 = DocNo;
                 if (!GetNewDocNo(ref DocNo, Source))
                     return flag;
 
@@ -1290,9 +1289,9 @@ namespace ra.ce.fin.finLib
         /// </summary>
         /// <param name="drsHdr">Header to print</param>
         /// <param name="printOpt">true - preprint. Flase - Pprint</param>
-        /// <param name="tableNAme">Table Name to updtae </param>
+        /// <param name="tableName">Table Name to updtae </param>
         /// <returns></returns>
-        public static bool UpdatePrintData(DataRow[] drsHdr, bool printOpt, string tableNAme)
+        public static bool UpdatePrintData(DataRow[] drsHdr, bool printOpt, string tableName)
         {
             bool bErr = false;
 
@@ -1310,7 +1309,7 @@ namespace ra.ce.fin.finLib
                         branch = drsHdr[i]["branch"].ToString();
                         DateTime docDate = ConvertUtil.ConvertObjToDateTime(drsHdr[i]["doc_date"]);
                         string date = docDate.ToString("dd/MMM/yyyy");
-                        string sql = "update " + tableNAme + " set printed = " + ConvertUtil.ConvertStrToInt(drsHdr[i]["printed"].ToString()) + " , preprint_no ="
+                        string sql = "update " + tableName + " set printed = " + ConvertUtil.ConvertStrToInt(drsHdr[i]["printed"].ToString()) + " , preprint_no ="
                         + ConvertUtil.ConvertStrToInt(drsHdr[i]["preprint_no"].ToString()) + " WHERE doc_no ='" + SqlLiteral(doc) + "' and source ='" + SqlLiteral(source) + "' and branch ='" + SqlLiteral(branch) + "' ";
                         if (!sqlFinance.ExecuteNonQuery(sql))
                             return false;
